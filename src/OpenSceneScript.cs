@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class OpenSceneScript : MonoBehaviour
+{
+
+    public void openScene(string s)
+    {
+        SceneManager.LoadScene(s);
+    }
+}
