@@ -80,7 +80,7 @@ public class DCScoreItemScript : MonoBehaviour {
 		return path;
 	}
 
-	private void setAvatar(string id){
+	protected void setAvatar(string id){
 		string path = getAvatarPath(id);
 		if (path != null && File.Exists(path)){
 			byte[] bytes = File.ReadAllBytes (path);

@@ -60,7 +60,7 @@ public class LanguageManager : MonoBehaviour {
 		if (musicTxt == null) {
 			// Only scenes without the settings texts apply the saved language on their own; the
 			// settings panel calls setLang itself when a language is picked.
-			setLang(PlayerPrefs.GetString("lang"));
+			setLang(PlayerPrefs.GetString("lang", "en"));
 		}	
 	}
 

@@ -226,6 +226,11 @@ public class TargetTimeout : MonoBehaviour {
 		return finalScore;
 	}
 
+	void OnCollisionEnter(Collision col){
+		if (col.gameObject.CompareTag ("b"))
+			OnBallHit (col.contacts [0].point);
+	}
+
 	public void timeIsOut(){
 		timeout = true;
 		if (isIdle)
