@@ -31,23 +31,23 @@ public class CoinsPanel : MonoBehaviour {
 	}
 
 	IEnumerator changeCoinsCo(int i){
-		float actualCoinValue = (float)PlayerPrefs.GetInt("coins");
+		double actualCoinValue = PlayerPrefs.GetInt("coins");
 		int total = (int)actualCoinValue + i;
 		PlayerPrefs.SetInt("coins",total);
 		coinsAnim.SetBool("stop",false);
 		if(i>0){
 			sfx.playCoinsIn();
 			coinsAnim.Play("coinsIn");
-			while(total - 0.95f > actualCoinValue){
-				actualCoinValue = Mathf.Lerp(actualCoinValue,(float)total,0.1f);
-				setCoinsTxt(Mathf.CeilToInt(actualCoinValue));
+			while(total - 0.95 > actualCoinValue){
+				actualCoinValue += (total - actualCoinValue) * 0.1;
+				setCoinsTxt((int)System.Math.Ceiling(actualCoinValue));
 				yield return new WaitForSeconds(0.03f);
 			}
 		}else{
 			coinsAnim.Play("coinsOut");
-			while(total + 0.95f < actualCoinValue){
-				actualCoinValue = Mathf.Lerp(actualCoinValue,(float)total,0.1f);
-				setCoinsTxt(Mathf.FloorToInt(actualCoinValue));
+			while(total + 0.95 < actualCoinValue){
+				actualCoinValue += (total - actualCoinValue) * 0.1;
+				setCoinsTxt((int)System.Math.Floor(actualCoinValue));
 				yield return new WaitForSeconds(0.03f);
 			}
 		}

@@ -145,10 +145,6 @@ public class MainOnlineScript : MonoBehaviour {
             myCoins.text = PlayerPrefs.GetInt("coins") + string.Empty;
             if (!menuScene)
                 setUserUI();
-            else if (challengeItem != null)
-                showChallenges();
-            else if (scoreItem != null && sceneNum != 4)
-                showScoreMethods[sceneNum]();
         } else {
             myName.text = LanguageManager.lang.not_connected;
             myCoins.text = PlayerPrefs.GetInt("coins") + string.Empty;

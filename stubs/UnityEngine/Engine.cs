@@ -76,12 +76,13 @@ namespace UnityEngine {
 			posted.Clear();
 			foreach (Action a in now) Guard(a);
 			for (List<MonoBehaviour> fresh; (fresh = Behaviours().Where(b => b.awoken && !b.started).ToList()).Count > 0;)
-				foreach (MonoBehaviour b in fresh) { b.started = true; Call(b, "Start"); }
+				foreach (MonoBehaviour b in fresh)
+					if (Live(b)) { b.started = true; Call(b, "Start"); }
 			Time.Advance();
 			if (Time.timeScale > 0)
-				foreach (MonoBehaviour b in Behaviours()) Call(b, "FixedUpdate");
+				foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Call(b, "FixedUpdate");
 			MouseOver();
-			foreach (MonoBehaviour b in Behaviours()) if (b.started) Call(b, "Update");
+			foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Call(b, "Update");
 			foreach (Coroutine c in coroutines.ToList())
 				if (!c.done && Ready(c)) Step(c);
 			coroutines.RemoveAll(c => c.done);
@@ -126,6 +127,8 @@ namespace UnityEngine {
 		public static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
 
 		internal static IEnumerable<GameObject> Tree(GameObject g) => new[] { g }.Concat(g.transform.children.ToList().SelectMany(t => Tree(t.gameObject)));
+
+		static bool Live(MonoBehaviour b) => !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
 		static List<MonoBehaviour> Behaviours() =>
 			All().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.enabled && b.awoken).ToList();
@@ -371,9 +374,10 @@ namespace UnityEngine {
 		static Dictionary<string, object> Values {
 			get {
 				if (values != null) return values;
+				string path = file;
 				values = new Dictionary<string, object>();
-				if (File.Exists(file))
-					foreach (string line in File.ReadAllLines(file)) {
+				if (File.Exists(path))
+					foreach (string line in File.ReadAllLines(path)) {
 						string[] p = line.Split('\t');
 						string v = Uri.UnescapeDataString(p[2]);
 						values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v) : p[0] == "f" ? float.Parse(v) : (object)v;

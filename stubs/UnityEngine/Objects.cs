@@ -68,12 +68,13 @@ namespace UnityEngine {
 
 		public Component AddComponent(Type t) {
 			Component c = Attach((Component)Activator.CreateInstance(t));
-			if (activeInHierarchy) Engine.Activate(c);
+			if (!Engine.building && activeInHierarchy) Engine.Activate(c);
 			return c;
 		}
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value) {
