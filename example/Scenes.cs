@@ -34,14 +34,10 @@ public static class Scenes {
 		en = Lang.CreateFromJSON(Resources.Load<TextAsset>("langs/en").text);
 		Clips();
 		Engine.Build(() => {
-			GameObject player = Go("sigurdsson");
-			Add<Animator>(player);
-			playerScript ps = Add<playerScript>(player);
-			ps.animDuration = 0.5f;
-			ps.powerIndex = 2;
-			ps.curveIndex = 3;
-			Engine.AddPrefab("players/sigurdsson", player);
+			Player("sigurdsson", 0.5f, 2, 3);
+			Player("striker", 0.4f, 4, 1);
 			Engine.AddPrefab("decors/wales", Go("wales"));
+			Engine.AddPrefab("decors/night", Go("night"));
 			Engine.AddPrefab("defender", defender = Go("defender"));
 			return 0;
 		});
@@ -57,6 +53,17 @@ public static class Scenes {
 		Engine.AddScene("crossbarScene", CrossbarScene);
 		Engine.AddScene("DCScene", DCScene);
 		Engine.AddScene("multiplayerScene", MultiScene);
+	}
+
+	// A player prefab: the kick's clip length, power and curve.
+	static void Player(string name, float duration, int power, int curve) {
+		GameObject player = Go(name);
+		Add<Animator>(player);
+		playerScript ps = Add<playerScript>(player);
+		ps.animDuration = duration;
+		ps.powerIndex = power;
+		ps.curveIndex = curve;
+		Engine.AddPrefab("players/" + name, player);
 	}
 
 	// Each clip's length and the animation event that the scripts expect at its end.

@@ -48,6 +48,15 @@ public class EarnCoins : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy () {
+		FyberCallback.AdAvailable -= OnAdAvailable;
+		FyberCallback.AdFinished -= OnAdFinished;
+		FyberCallback.AdNotAvailable -= OnAdNotAvailable;
+		FyberCallback.RequestFail -= OnRequestFail;
+		FyberCallback.VirtualCurrencySuccess -= OnCurrencyResponse;
+		FyberCallback.VirtualCurrencyError -= OnCurrencyErrorResponse;
+	}
+
 	public void OnAdAvailable(Ad ad)
     {
 		if(ad.AdFormat!=AdFormat.INTERSTITIAL){

@@ -19,16 +19,16 @@ public sealed class Game {
 	public readonly string data;
 
 	// online: false points the requests at a closed port, as if the server couldn't be reached
-	public Game(bool online = true, bool start = true) {
+	public Game(bool online = true, string data = null) {
 		StartServer();
 		foreach (string f in Directory.GetFiles(replies)) File.Delete(f);
 		requests.Clear();
 		Environment.SetEnvironmentVariable("WWW_PROXY", online ? proxy : "http://127.0.0.1:" + FreePort());
 		Environment.SetEnvironmentVariable("FYBER_REWARD", null);
-		data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Data");
-		Engine.Reset(data);
+		this.data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Data");
+		Engine.Reset(this.data);
 		Engine.output = screen;
-		if (start) Host.Start();
+		Host.Start();
 	}
 
 	public static void Reply(string name, string text) => File.WriteAllText(Path.Combine(replies, name + ".txt"), text);
@@ -37,7 +37,7 @@ public sealed class Game {
 	public string Do(params string[] commands) {
 		int from = screen.ToString().Length;
 		foreach (string c in commands) Host.Do(c);
-		Assert.Empty(Engine.errors);
+		Assert.True(Engine.errors.Count == 0, string.Join("\n", Engine.errors));
 		return screen.ToString().Substring(from);
 	}
 
@@ -58,6 +58,14 @@ public sealed class Game {
 
 	// The Facebook stand-in's account signed in, as the connect button does it at home.
 	public string SignIn() => Do("wait 4", "click connectBtn", "wait 2");
+
+	// A scene loaded as the engine loads it, and its first frames run.
+	public string Load(string scene) {
+		int from = screen.ToString().Length;
+		Engine.LoadScene(scene);
+		Do("wait 0.1");
+		return screen.ToString().Substring(from);
+	}
 
 	public static GameObject Find(string name) => Engine.Find(name);
 	public static T Get<T>(string name) => Engine.Find(name).GetComponent<T>();

@@ -62,6 +62,8 @@ namespace UnityEngine {
 			Build(() => { build(); return 0; });
 			foreach (GameObject g in roots.ToList())
 				if (g.activeSelf) ActivateTree(g, true);
+			// The new scene starts before any input reaches it.
+			Starts();
 		}
 
 		public static void Post(Action a) => posted.Add(a);
@@ -75,9 +77,7 @@ namespace UnityEngine {
 			List<Action> now = posted.ToList();
 			posted.Clear();
 			foreach (Action a in now) Guard(a);
-			for (List<MonoBehaviour> fresh; (fresh = Behaviours().Where(b => b.awoken && !b.started).ToList()).Count > 0;)
-				foreach (MonoBehaviour b in fresh)
-					if (Live(b)) { b.started = true; Call(b, "Start"); }
+			Starts();
 			Time.Advance();
 			if (Time.timeScale > 0)
 				foreach (MonoBehaviour b in Behaviours()) if (b.started && Live(b)) Call(b, "FixedUpdate");
@@ -101,6 +101,12 @@ namespace UnityEngine {
 				pendingScene = null;
 				LoadScene(s);
 			}
+		}
+
+		static void Starts() {
+			for (List<MonoBehaviour> fresh; (fresh = Behaviours().Where(b => !b.started).ToList()).Count > 0;)
+				foreach (MonoBehaviour b in fresh)
+					if (Live(b)) { b.started = true; Call(b, "Start"); }
 		}
 
 		// A ball hit as the physics engine would report it: OnCollisionEnter on both objects, with the contact point.
@@ -217,6 +223,7 @@ namespace UnityEngine {
 			foreach (GameObject x in Tree(g).ToList()) {
 				x.destroyed = true;
 				foreach (Component k in x.components) {
+					if (k is MonoBehaviour b && b.awoken) Call(b, "OnDestroy");
 					k.destroyed = true;
 					coroutines.RemoveAll(co => co.owner == k);
 					invokes.RemoveAll(i => i.owner == k);

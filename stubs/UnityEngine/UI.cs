@@ -14,7 +14,6 @@ namespace UnityEngine.UI {
 		public string text {
 			get => value;
 			set {
-				if (this.value == value) return;
 				this.value = value ?? string.Empty;
 				Engine.Show(this, name + ": " + this.value.Replace("\n", "\\n"));
 			}
