@@ -43,7 +43,7 @@ public static class Host {
 				case "quit": Application.Quit(); break;
 				default: throw new ArgumentException("unknown command");
 			}
-			if (w[0] != "wait" && w[0] != "swipe") Engine.Frame();
+			if (w[0] != "wait" && w[0] != "swipe" && !Engine.quit) Engine.Frame();
 		} catch (Exception e) when (e is ArgumentException || e is IndexOutOfRangeException || e is FormatException) {
 			Engine.Print("[host] " + e.Message);
 		}

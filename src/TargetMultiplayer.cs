@@ -62,10 +62,10 @@ public class TargetMultiplayer : MonoBehaviour {
 		playerScript.reset ();
 		LastShotScore = Target.shotScore (Vector3.Distance (hitPos, targetPos));
 		if (ImShooting) {
-			myScore += LastShotScore;
+			myScore = Mathf.RoundToInt ((myScore + LastShotScore)*10)/10f;
 			myScoreTxt.text = myScore.ToString ();
 		} else {
-			oppScore += LastShotScore;
+			oppScore = Mathf.RoundToInt ((oppScore + LastShotScore)*10)/10f;
 			oppScoreTxt.text = oppScore.ToString ();
 		}
 

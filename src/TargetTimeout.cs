@@ -79,7 +79,7 @@ public class TargetTimeout : MonoBehaviour {
 			s = 1f;
 		
 		s = Mathf.RoundToInt (s*10)/10f;
-		finalScore += s;
+		finalScore = Mathf.RoundToInt ((finalScore + s)*10)/10f;
 
 		if (!timeout && !lastShot) {
 			if (s > 9) {

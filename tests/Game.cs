@@ -53,6 +53,10 @@ public sealed class Game {
 		return null;
 	}
 
+	// A swipe from the ball, rising and bending right, and the kick's clip.
+	public const string Swipe = "swipe 640 152 645 230 655 300 670 360 690 410";
+	public string Kick() => Do(Swipe, "wait 0.6");
+
 	// From home, after the logo.
 	public string Home() => Do("wait 4");
 

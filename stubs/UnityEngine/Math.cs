@@ -51,7 +51,8 @@ namespace UnityEngine {
 			float m = d.magnitude;
 			return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
 		}
-		public override string ToString() => string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
+		// As Unity prints it; adding 0 turns a negative zero positive.
+		public override string ToString() => string.Format("({0:F1}, {1:F1}, {2:F1})", x + 0f, y + 0f, z + 0f);
 	}
 
 	public struct Quaternion {
