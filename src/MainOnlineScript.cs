@@ -221,8 +221,8 @@ public class MainOnlineScript : MonoBehaviour {
             } else
                 getProfilePic();
         } else {
-            if (sceneNum == 4)
-                SceneManager.LoadScene("multiplayerMenuScene");
+            if (sceneNum >= 3)
+                SceneManager.LoadScene(SceneManager.GetActiveScene().name);
             else {
                 showScoreMethods[sceneNum]();
                 nothingTxt.text = string.Empty;

@@ -21,7 +21,6 @@ public sealed class Game {
 	// online: false points the requests at a closed port, as if the server couldn't be reached
 	public Game(bool online = true, string data = null) {
 		StartServer();
-		foreach (string f in Directory.GetFiles(replies)) File.Delete(f);
 		requests.Clear();
 		Environment.SetEnvironmentVariable("WWW_PROXY", online ? proxy : "http://127.0.0.1:" + FreePort());
 		Environment.SetEnvironmentVariable("FYBER_REWARD", null);
@@ -31,7 +30,11 @@ public sealed class Game {
 		Host.Start();
 	}
 
-	public static void Reply(string name, string text) => File.WriteAllText(Path.Combine(replies, name + ".txt"), text);
+	// The server stand-in's reply to NAME.php (or NAME.OP), for this test and the next ones.
+	public static void Reply(string name, string text) {
+		StartServer();
+		File.WriteAllText(Path.Combine(replies, name + ".txt"), text);
+	}
 
 	// Runs the commands; returns what they printed.
 	public string Do(params string[] commands) {
@@ -71,8 +74,13 @@ public sealed class Game {
 		return screen.ToString().Substring(from);
 	}
 
-	public static GameObject Find(string name) => Engine.Find(name);
-	public static T Get<T>(string name) => Engine.Find(name).GetComponent<T>();
+	// The object of that name, active or not; NAME#N is the Nth of that name.
+	public static GameObject Find(string name) {
+		string[] p = name.Split('#');
+		return Engine.All().Where(g => g.name == p[0]).Skip(p.Length > 1 ? int.Parse(p[1]) - 1 : 0).FirstOrDefault();
+	}
+
+	public static T Get<T>(string name) => Find(name).GetComponent<T>();
 
 	static int FreePort() {
 		var l = new TcpListener(IPAddress.Loopback, 0);

@@ -50,9 +50,14 @@ namespace UnityEngine.SceneManagement {
 
 	public class AsyncOperation : YieldInstruction { }
 
+	public struct Scene {
+		public string name;
+	}
+
 	// Loads happen at the end of the frame: the current scene's objects go and the host builds the named one.
 	public static class SceneManager {
 		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
+		public static Scene GetActiveScene() => new Scene { name = Engine.scene };
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) {
 			Engine.RequestScene(sceneName);
