@@ -114,6 +114,7 @@ public class TargetMultiplayer : MonoBehaviour {
 
 	private void showResult(string result){
 		StopAllCoroutines ();
+		manager.StopAllCoroutines ();
 		ball.setPlayable (false);
 		countdownWarning.SetActive (false);
 		myScoreTxt.text = myScore.ToString ();

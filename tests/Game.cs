@@ -46,6 +46,8 @@ public sealed class Game {
 
 	public string Screen => screen.ToString();
 
+	public static string[] Requests => requests.ToArray();
+
 	// The request that the server stand-in logged with this path and query start, waiting a moment for it.
 	public static string Sent(string start) {
 		for (int i = 0; i < 50; i++) {

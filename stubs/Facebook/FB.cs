@@ -76,7 +76,7 @@ namespace Facebook.Unity {
 			else if (path == "me/friends")
 				r.ResultDictionary = new Dictionary<string, object> { ["data"] = Setting("FB_FRIENDS", "100002,100003,100004").Split(',')
 					.Where(id => id.Length > 0).Select(id => (object)new Dictionary<string, object> { ["id"] = id }).ToList() };
-			else if (path.EndsWith("/picture")) {
+			else if (path.EndsWith("/picture") && !path.StartsWith("/")) {
 				string id = path.Split('/')[0] == "me" ? userId : path.Split('/')[0];
 				r.ResultDictionary = new Dictionary<string, object> { ["data"] = new Dictionary<string, object> { ["url"] = "http://graph.facebook.example/" + id + "/picture" } };
 			} else
