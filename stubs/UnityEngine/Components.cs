@@ -24,7 +24,6 @@ namespace UnityEngine {
 		}
 
 		public void SetBool(string name, bool value) => bools[name] = value;
-		public bool GetBool(string name) => bools.TryGetValue(name, out bool b) && b;
 		internal void Stop() => clip = null;
 
 		internal void Advance(float dt) {
@@ -168,14 +167,6 @@ namespace UnityEngine {
 		public Vector3 ScreenToWorldPoint(Vector3 p) {
 			Vector3 l = Local(p);
 			return transform.position + transform.rotation * (orthographic ? new Vector3(l.x, l.y, p.z) : l * p.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 w) {
-			Vector3 l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
-			float aspect = (float)Screen.width / Screen.height;
-			float h = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2);
-			float z = orthographic ? 1 : l.z;
-			return new Vector3((l.x / z / h / aspect + 1) * Screen.width / 2, (l.y / z / h + 1) * Screen.height / 2, l.z);
 		}
 	}
 

@@ -132,7 +132,6 @@ namespace UnityEngine {
 			return new Vector3(q.x / localScale.x, q.y / localScale.y, q.z / localScale.z);
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		public void Translate(Vector3 v) => position += rotation * v;
 		public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position, Vector3.up);
 

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine.UI {
 
 	public class Graphic : MonoBehaviour {
-		public Color color = Color.white;
+		public Color color = new Color(1, 1, 1);
 	}
 
 	public class Text : Graphic {
