@@ -127,9 +127,6 @@ namespace UnityEngine {
 
 		public static void Key(KeyCode k) => Input.keys.Add(k);
 
-		// Any object of the scene by name, active or not (the host's commands name them).
-		public static GameObject Find(string name) => All().FirstOrDefault(g => g.name == name);
-
 		public static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
 
 		internal static IEnumerable<GameObject> Tree(GameObject g) => new[] { g }.Concat(g.transform.children.ToList().SelectMany(t => Tree(t.gameObject)));
