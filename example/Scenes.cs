@@ -492,6 +492,20 @@ public static class Scenes {
 		return p;
 	}
 
+	// The goal's target of the challenge, daily challenge and match scenes.
+	static T Aim<T>(Hud h, Pitch p) where T : Target {
+		T t = Add<T>(p.goal);
+		t.scorePanel = p.scorePanel;
+		t.starsParticles = p.stars;
+		t.ball = p.ball;
+		t.hitPoint = p.hitPoint;
+		t.scoreShot = p.scoreShot;
+		t.highscore = Txt("highscore", p.panel);
+		t.txtscoref = Txt("finalScore", p.panel);
+		t.coinsPanel = h.coins;
+		return t;
+	}
+
 	static void TimeoutScene() {
 		Hud h = Common();
 		Pitch p = Field(h, "timeoutMenu", false);
@@ -567,21 +581,12 @@ public static class Scenes {
 	static void ChallengeScene() {
 		Hud h = Common();
 		Pitch p = Field(h, "challengeMenu", false);
-		Target t = Add<Target>(p.goal);
-		p.ball.target = t;
+		Target t = p.ball.target = Aim<Target>(h, p);
 		ChallengeOnlineScript online = Add<ChallengeOnlineScript>(Go("challengeOnline"));
 		online.ballContainer = p.container;
 		online.manq = p.wall;
 		online.target = t;
 		t.targetLocalPos = V(0, 0, 1.2f);
-		t.scorePanel = p.scorePanel;
-		t.starsParticles = p.stars;
-		t.ball = p.ball;
-		t.hitPoint = p.hitPoint;
-		t.scoreShot = p.scoreShot;
-		t.highscore = Txt("highscore", p.panel);
-		t.txtscoref = Txt("finalScore", p.panel);
-		t.coinsPanel = h.coins;
 		t.challengeOnline = online;
 		t.sendBtn = Btn("sendBtn", p.panel, online.addChallenge);
 		t.sendBtn.SetActive(false);
@@ -618,22 +623,13 @@ public static class Scenes {
 	static void DCScene() {
 		Hud h = Common();
 		Pitch p = Field(h, "DCMenu", false);
-		TargetDC t = Add<TargetDC>(p.goal);
-		p.ball.targetDC = t;
+		TargetDC t = p.ball.targetDC = Aim<TargetDC>(h, p);
 		ChallengeOnlineScript online = Add<ChallengeOnlineScript>(Go("challengeOnline"));
 		online.ballContainer = p.container;
 		online.manq = p.wall;
 		online.targetDC = t;
-		t.scorePanel = p.scorePanel;
-		t.starsParticles = p.stars;
-		t.ball = p.ball;
-		t.hitPoint = p.hitPoint;
-		t.scoreShot = p.scoreShot;
-		t.highscore = Txt("highscore", p.panel);
-		t.txtscoref = Txt("finalScore", p.panel);
 		t.triesTxt = Txt("triesLeft", h.canvas);
 		t.tryAgainBtn = Btn("tryAgainBtn", p.panel, t.onTryAgain);
-		t.coinsPanel = h.coins;
 		t.challengeOnline = online;
 		OpenSceneScript open = Add<OpenSceneScript>(p.panel.gameObject);
 		Btn("menuBtn", p.panel, () => open.openScene("DCMenu"));
@@ -642,8 +638,7 @@ public static class Scenes {
 	static void MultiScene() {
 		Hud h = Common();
 		Pitch p = Field(h, "multiplayerMenuScene", true);
-		TargetMultiplayer t = Add<TargetMultiplayer>(p.goal);
-		p.ball.targetMulti = t;
+		TargetMultiplayer t = p.ball.targetMulti = Aim<TargetMultiplayer>(h, p);
 		MultiplayerManager mm = Add<MultiplayerManager>(Go("multiplayerManager"));
 		mm.target = t;
 		mm.overlay = h.overlay;
@@ -651,14 +646,10 @@ public static class Scenes {
 		t.turnIndicator = Ui("myTurn", h.canvas, false);
 		t.oppTurnIndicator = Ui("opponentTurn", h.canvas, false);
 		t.countdownWarning = Ui("countdownWarning", h.canvas, false);
-		t.ball = p.ball;
 		t.ballContainer = p.container;
 		t.manq = p.wall;
 		t.myAvatar = Add<Image>(Ui("myAvatar", h.canvas));
 		t.oppAvatar = Add<Image>(Ui("opponentAvatar", h.canvas));
-		t.hitPoint = p.hitPoint;
-		t.scoreShot = p.scoreShot;
-		t.scorePanel = p.scorePanel;
 		t.myScoreTxt = Txt("myScore", h.canvas, "0");
 		t.oppScoreTxt = Txt("opponentScore", h.canvas, "0");
 		t.resultTxt = Txt("result", p.panel);

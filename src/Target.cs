@@ -5,11 +5,11 @@ using UnityEngine.UI;
 /// <summary>
 /// The challenge scene's target. A non-empty "challengeParams" is a friend's challenge, placed by
 /// ChallengeOnlineScript.setParams; else the player sets up a new one. One shot per attempt, whose score is the
-/// attempt's score.
+/// attempt's score. The daily challenge's and the multiplayer match's targets score their hits as this one does.
 /// </summary>
 public class Target : MonoBehaviour {
 
-	private Renderer rend;
+	protected Renderer rend;
 	private Vector2 offsetZero = new Vector2 (-2.5f, -0.5f);
 	private Vector2 offsetAdapter = new Vector2 (0.6f, 0.2f);
 	private Vector3 targetPos;
@@ -73,13 +73,19 @@ public class Target : MonoBehaviour {
 		return Mathf.RoundToInt (s*10)/10f;
 	}
 
-	public void OnBallHit(Vector3 hitPos){
+	// marks the hit, shows its score and returns it
+	protected float scoreHit(Vector3 hitPos){
 		hitPoint.position = new Vector3 (hitPos.x, hitPos.y, 49.89f);
 		playerScript.reset ();
-		finalScore = shotScore (Vector3.Distance (hitPos, targetPos));
+		float s = shotScore (Vector3.Distance (hitPos, targetPos));
 
 		scoreShot.gameObject.SetActive (true);
-		scoreShot.show (finalScore);
+		scoreShot.show (s);
+		return s;
+	}
+
+	public virtual void OnBallHit(Vector3 hitPos){
+		finalScore = scoreHit (hitPos);
 	}
 
 	void OnCollisionEnter(Collision col){
@@ -87,7 +93,7 @@ public class Target : MonoBehaviour {
 			OnBallHit (col.contacts [0].point);
 	}
 
-	public void onBallShot(){
+	public virtual void onBallShot(){
 		finalScore = 0;
 		StartCoroutine (showScore ());
 	}
@@ -112,7 +118,7 @@ public class Target : MonoBehaviour {
 		}
 	}
 
-	public void onTryAgain(){
+	public virtual void onTryAgain(){
 		starsParticles.SetActive (false);
 		finalScore = 0;
 		sendBtn.SetActive (false);

@@ -6,26 +6,17 @@ using UnityEngine.UI;
 /// The multiplayer match's target: "multiParams" places ball, target and wall; each shot's score adds to the
 /// shooter's total, and MultiplayerManager runs the turns.
 /// </summary>
-public class TargetMultiplayer : MonoBehaviour {
-
-	private Renderer rend;
-	private Vector2 offsetZero = new Vector2 (-2.5f, -0.5f);
-	private Vector2 offsetAdapter = new Vector2 (0.6f, 0.2f);
-	private Vector3 targetPos;
+public class TargetMultiplayer : Target {
 
 	public MultiplayerManager manager;
 	public bool ImShooting;
 	public GameObject turnIndicator;
 	public GameObject oppTurnIndicator;
 	public GameObject countdownWarning;
-	public ballScript ball;
 	public ballPlayerContainer ballContainer;
 	public ManqsScript manq;
 	public Image myAvatar;
 	public Image oppAvatar;
-	public Transform hitPoint;
-	public ScoreShot scoreShot;
-	public ScorePanel scorePanel;
 	public Text myScoreTxt;
 	public Text oppScoreTxt;
 	public Text resultTxt;
@@ -50,17 +41,8 @@ public class TargetMultiplayer : MonoBehaviour {
 		return new Vector3 (float.Parse (v [0]), float.Parse (v [1]), float.Parse (v [2]));
 	}
 
-	public void setTargetPos(Vector3 p){
-		Vector3 localPos = transform.InverseTransformPoint(p);
-		Vector2 mtxEndOffset = new Vector2(localPos.x * offsetAdapter.x, localPos.z * offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = mtxEndOffset;
-		targetPos = p;
-	}
-
-	public void OnBallHit(Vector3 hitPos){
-		hitPoint.position = new Vector3 (hitPos.x, hitPos.y, 49.89f);
-		playerScript.reset ();
-		LastShotScore = Target.shotScore (Vector3.Distance (hitPos, targetPos));
+	public override void OnBallHit(Vector3 hitPos){
+		LastShotScore = scoreHit (hitPos);
 		if (ImShooting) {
 			myScore = Mathf.RoundToInt ((myScore + LastShotScore)*10)/10f;
 			myScoreTxt.text = myScore.ToString ();
@@ -68,17 +50,9 @@ public class TargetMultiplayer : MonoBehaviour {
 			oppScore = Mathf.RoundToInt ((oppScore + LastShotScore)*10)/10f;
 			oppScoreTxt.text = oppScore.ToString ();
 		}
-
-		scoreShot.gameObject.SetActive (true);
-		scoreShot.show (LastShotScore);
 	}
 
-	void OnCollisionEnter(Collision col){
-		if (col.gameObject.CompareTag ("b"))
-			OnBallHit (col.contacts [0].point);
-	}
-
-	public void onBallShot(){
+	public override void onBallShot(){
 		LastShotScore = 0;
 		if (ImShooting) {
 			manager.onMyShot ();
