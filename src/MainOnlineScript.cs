@@ -249,6 +249,8 @@ public class MainOnlineScript : MonoBehaviour {
         myCoins.text = PlayerPrefs.GetInt("coins").ToString();
         myAvatar.sprite = defaultAvatar;
         fbConnectBtn.SetActive(true);
+        FB.LogOut();
+        PlayerPrefs.DeleteKey("userId");
     }
 
     IEnumerator getProfilePicFromServer(WWW www)

@@ -58,8 +58,7 @@ public class MultiplayerManager : MonoBehaviour
 
     private IEnumerator findMatch()
     {
-        // canceled is checked only once, before the request; the ongoing polling in checkPlayer2
-        // never reads it.
+        // onCancel stops the search and its polling in checkPlayer2.
         if (!canceled)
         {
             WWW www = new WWW("http://dallano.example/FreeKickKings/funcs/Multiplayer.php?op=find&idUser=" + userId + "&selectedPlayer="+ selectedPlayer);
@@ -285,6 +284,7 @@ public class MultiplayerManager : MonoBehaviour
         overlay.hide();
         matchLoading.gameObject.SetActive(false);
         canceled = true;
+        StopAllCoroutines();
     }
 
     private IEnumerator waitForOppShot()

@@ -56,6 +56,7 @@ public class TargetMultiplayer : Target {
 		LastShotScore = 0;
 		if (ImShooting) {
 			manager.onMyShot ();
+			ball.setPlayable (false);
 			countdownWarning.SetActive (false);
 		}
 		StartCoroutine (afterShot ());

@@ -68,11 +68,16 @@ public class MultiplayerTests {
 		Assert.Contains("[show] myTurn", joined);
 		Assert.NotNull(Game.Find("sigurdsson"));
 
+		Game.Reply("Multiplayer.checkPlayer2", "0*0*0");
 		game = Menu();
-		game.Do("click playBtn");
+		game.Do("click playBtn", "wait 3");
 		Assert.Contains("[hide] matchLoading", game.Do("click cancelBtn", "wait 0.5"));
 		Assert.NotNull(Game.Sent("Multiplayer.php?op=cancel&idMatch=42"));
 		Assert.False(Game.Find("overlay").activeSelf);
+		int polls = Game.Requests.Count(r => r.Contains("op=checkPlayer2"));
+		Game.Reply("Multiplayer.checkPlayer2", "100002*42*striker");
+		Assert.DoesNotContain("[scene]", game.Do("wait 3"));
+		Assert.Equal(polls, Game.Requests.Count(r => r.Contains("op=checkPlayer2")));
 	}
 
 	[Fact]
@@ -115,7 +120,8 @@ public class MultiplayerTests {
 		game = Match(1);
 		target = Game.Get<TargetMultiplayer>("goal");
 		game.Kick();
-		game.Do("wait 2");
+		Assert.DoesNotContain("shoot", game.Kick());
+		game.Do("wait 1.4");
 		Assert.Equal(4, target.shotsLeft);
 		Game.Reply("Multiplayer.checkOppShot", Shot);
 		game.Do("wait 3.7");
