@@ -168,20 +168,27 @@ public static class Scenes {
 	}
 
 	static MainOnlineScript Online(Hud h, int sceneNum) {
-		GameObject g = Go("mainOnline");
+		// Under the canvas, so that it starts before the home's skin picker, which reads the defaults it writes.
+		GameObject g = Go("mainOnline", h.canvas);
 		MainOnlineScript m = Add<MainOnlineScript>(g);
 		m.sceneNum = sceneNum;
 		m.coinsPanel = h.coins;
 		Transform profile = Ui("profile", h.canvas).transform;
 		m.myName = Txt("myName", profile);
-		m.myCoins = Txt("myCoins", profile);
-		m.fbConnectRewardImg = Ui("connectReward", profile, false);
+		// The coins panel's text is the profile's coin count.
+		m.myCoins = h.coins.coinsTxt;
+		m.myCoins.name = "myCoins";
+		m.myCoins.transform.SetParent(profile, false);
 		if (sceneNum >= 0) {
 			m.nothingTxt = Txt("nothing", h.canvas);
 			m.menuConnectBtn = Btn("menuConnectBtn", h.canvas, m.fbLogin);
 			m.menuConnectBtn.SetActive(false);
 			Btn("backBtn", h.canvas, Add<BackBtn>(g).onBackBtn);
+		} else {
+			m.fbConnectBtn = Btn("connectBtn", profile, m.fbLogin);
+			m.fbConnectBtn.SetActive(false);
 		}
+		m.fbConnectRewardImg = Ui("connectReward", (sceneNum >= 0 ? m.menuConnectBtn : m.fbConnectBtn).transform, false);
 		return m;
 	}
 
@@ -198,8 +205,6 @@ public static class Scenes {
 		Transform profile = m.myName.transform.parent;
 		m.myAvatar = Add<Image>(Ui("avatar", profile));
 		m.defaultAvatar = Art("defaultAvatar");
-		m.fbConnectBtn = Btn("connectBtn", profile, m.fbLogin);
-		m.fbConnectBtn.SetActive(false);
 
 		MenuManager menu = Add<MenuManager>(Animated("menu", h.canvas));
 		Btn("challengesBtn", menu.transform, () => menu.onElementClick("challengeMenu"));
@@ -279,6 +284,7 @@ public static class Scenes {
 		Btn("rateBtn", rate.window.transform, rate.onRate);
 		Btn("closeRateBtn", rate.window.transform, rate.onClose);
 		Btn("sendFeedbackBtn", rate.feedbackWindow.transform, rate.onFeedbackSend);
+		Btn("closeFeedbackBtn", rate.feedbackWindow.transform, h.overlay.hide, rate.feedbackWindow.hide);
 		Btn("feedbackBtn", st, () => h.overlay.gameObject.SetActive(true), h.overlay.show,
 			() => rate.feedbackWindow.gameObject.SetActive(true), rate.feedbackWindow.show);
 	}
@@ -312,15 +318,14 @@ public static class Scenes {
 		m.leaderboardToggleGlobal = Art("global");
 	}
 
-	// The challenge, timeout and crossbar menus; their lists open on a panel after the scene has started.
+	// The challenge, timeout and crossbar menus; their lists are shown from the start.
 	static void ModeMenu(int mode) {
 		Hud h = Common();
 		MainOnlineScript m = Online(h, mode);
 		Add<MenuPanel>(Animated("menuPanel", h.canvas));
 		Ui("loading", h.canvas);
 		NewGameBtn newGame = Add<NewGameBtn>(Go("newGame"));
-		GameObject list = Ui(mode == 0 ? "challengesPanel" : "leaderboardPanel", h.canvas, false);
-		Btn(mode == 0 ? "challengesBtn" : "leaderboardBtn", h.canvas, () => list.SetActive(true));
+		GameObject list = Ui(mode == 0 ? "challengesPanel" : "leaderboardPanel", h.canvas);
 		if (mode == 0) {
 			Btn("newChallengeBtn", h.canvas, newGame.onNewChallengeClick);
 			GameObject r = Ui("challengeRow", null);
@@ -330,6 +335,7 @@ public static class Scenes {
 			c.highscoreTxt = Txt("highscore", r.transform);
 			c.highscorerTxt = Txt("highscorer", r.transform);
 			c.newGo = Ui("new", r.transform, false);
+			Add<Button>(r).onClick.AddListener(c.onChallengeClick);
 			Engine.AddPrefab("challengeRow", r);
 			m.challengeItem = r;
 			RectTransform friends = (RectTransform)Ui("friendsChallenges", list.transform).transform;
@@ -608,6 +614,7 @@ public static class Scenes {
 		fc.size = V(60, 0.1f, 60);
 		aimScript aim = Add<aimScript>(field);
 		aim.aimIndicator = Go("aimIndicator", setup.transform).transform;
+		aim.aimIndicator.position = p.container.transform.position;
 		aim.eagleCam = eagle;
 		aim.container = p.container;
 		ManqMenu menu = Add<ManqMenu>(Animated("wallMenu", setup.transform));

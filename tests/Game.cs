@@ -97,6 +97,9 @@ public sealed class Game {
 		string bin = AppContext.BaseDirectory, config = new DirectoryInfo(bin).Parent.Name;
 		string root = Path.GetFullPath(Path.Combine(bin, "../../../.."));
 		replies = Directory.CreateTempSubdirectory("replies").FullName;
+		// The challenge menu lists challenges as it starts; without a test's reply there are none.
+		foreach (string list in new[] { "getChallenges", "getMyChallenges" })
+			File.WriteAllText(Path.Combine(replies, list + ".txt"), "0_0");
 		int port = FreePort();
 		proxy = "http://127.0.0.1:" + port;
 		server = Process.Start(new ProcessStartInfo("dotnet") {

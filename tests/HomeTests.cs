@@ -19,6 +19,7 @@ public class HomeTests {
 		Assert.Contains("myName: Not connected", home);
 		Assert.Contains("earnCoinsTitle: Earn free coins", home);
 		Assert.Contains("[facebook] event firstLaunch", home);
+		Assert.Equal("items/players/sigurdsson", Game.Get<Image>("skin").sprite.name);
 		Assert.Equal("sigurdsson", PlayerPrefs.GetString("players"));
 		Assert.Equal(867725562, PlayerPrefs.GetInt("coins"));
 		PlayerPrefs.SetInt("coins", 120);
@@ -35,7 +36,8 @@ public class HomeTests {
 		game.Home();
 		string login = game.Do("click connectBtn", "wait 2");
 		Assert.Contains("myName: Alex", login);
-		Assert.Contains("coins: 867725612", login);
+		Assert.Contains("myCoins: 867725612", login);
+		Assert.False(Game.Find("connectReward").activeInHierarchy);
 		Assert.NotNull(Game.Sent("addUser.php?id=100001&name=Alex&email=100001%40example.com&gender=male&ageRange=21%2B"));
 		Assert.NotNull(Game.Sent("updateCoins.php?idUser=100001&coins=867725562"));
 		Assert.True(File.Exists(Path.Combine(game.data, "../avatars/100001")));
@@ -43,7 +45,8 @@ public class HomeTests {
 		string reset = game.Do("click settingsBtn", "click disconnectBtn");
 		Assert.Contains("myName: Not connected", reset);
 		Assert.Contains("[show] connectBtn", reset);
-		Assert.DoesNotContain("coins:", game.Do("click connectBtn", "wait 2"));
+		Assert.Contains("myName: Not connected", game.Load("home"));
+		Assert.DoesNotContain("myCoins:", game.Do("click connectBtn", "wait 2"));
 		Assert.Equal(867725612, PlayerPrefs.GetInt("coins"));
 
 		string next = new Game(data: game.data).Home();
@@ -126,13 +129,13 @@ public class HomeTests {
 		var game = new Game();
 		game.Home();
 		game.Do("click coinsPlusBtn");
-		Assert.Contains("coins: 867725572", game.Do("click dailyCoinsBtn", "wait 2"));
+		Assert.Contains("myCoins: 867725572", game.Do("click dailyCoinsBtn", "wait 2"));
 		Assert.Contains("toast: Already claimed today", game.Do("click dailyCoinsBtn"));
 		string noAd = game.Do("click watchVideoBtn");
 		Assert.True(noAd.IndexOf("[show] spinner") < noAd.IndexOf("toast: Please check your internet connection"));
 		Assert.Contains("toast: Please check your internet connection", game.Do("click offerBtn"));
 		Environment.SetEnvironmentVariable("FYBER_REWARD", "25");
-		Assert.Contains("coins: 867725597", game.Do("click watchVideoBtn", "wait 2"));
+		Assert.Contains("myCoins: 867725597", game.Do("click watchVideoBtn", "wait 2"));
 		Assert.Equal(867725597, PlayerPrefs.GetInt("coins"));
 
 		game.Load("timeoutScene");
@@ -151,7 +154,7 @@ public class HomeTests {
 		game.Home();
 		PlayerPrefs.SetInt("coins", 100);
 		var panel = Game.Get<CoinsPanel>("coinsPanel");
-		Text coins = Game.Get<Text>("coins");
+		Text coins = Game.Get<Text>("myCoins");
 		panel.changeCoins(40);
 		Assert.Equal(140, PlayerPrefs.GetInt("coins"));
 		game.Do("wait 0.1");
@@ -198,9 +201,9 @@ public class HomeTests {
 		game.Home();
 		string like = game.Do("click rateLikeBtn", "click likeBtn", "wait 2");
 		Assert.Contains("[url] fb://page/YOUR_PAGE_ID", like);
-		Assert.Contains("coins: 867725567", like);
+		Assert.Contains("myCoins: 867725567", like);
 		Assert.Equal("reward5", Game.Get<Image>("rateBadge").sprite.name);
-		Assert.DoesNotContain("coins:", game.Do("click likeBtn", "wait 2"));
+		Assert.DoesNotContain("myCoins:", game.Do("click likeBtn", "wait 2"));
 
 		string feedback = game.Do("select stars 2", "click rateBtn", "wait 0.5", "click sendFeedbackBtn");
 		Assert.Contains("[show] feedbackWindow", feedback);
@@ -210,13 +213,15 @@ public class HomeTests {
 		Assert.Contains("toast: Thank you for your feedback", sent);
 		Assert.Contains("[hide] rateBadge", sent);
 		Assert.Equal(867725572, PlayerPrefs.GetInt("coins"));
-		Assert.DoesNotContain("coins:", game.Do("click rateLikeBtn", "select stars 0", "click rateBtn", "wait 2"));
+		Assert.DoesNotContain("myCoins:", game.Do("click rateLikeBtn", "select stars 0", "click rateBtn", "wait 2"));
 
 		var offline = new Game(online: false);
 		offline.Home();
 		string failed = offline.Do("click settingsBtn", "click feedbackBtn", "type feedbackField Hi", "click sendFeedbackBtn");
 		Assert.Contains("toast: Please check your internet connection", failed);
 		Assert.True(Game.Find("feedbackWindow").activeSelf);
+		offline.Do("click closeFeedbackBtn", "wait 0.5");
+		Assert.False(Game.Find("feedbackWindow").activeSelf);
 	}
 
 	[Fact]

@@ -16,17 +16,18 @@ public class OnlineTests {
 	static Game ChallengeList(bool online = true) {
 		var game = new Game(online);
 		game.SignIn();
-		game.Do("click challengesBtn", "wait 1.3", "click challengesBtn", "wait 0.1");
+		game.Do("click challengesBtn", "wait 1.4");
 		return game;
 	}
 
 	[Fact]
 	public void ChallengeListsShowFriendsAndMyChallengesAndOpenOne() {
-		Assert.Contains("nothing: Connect with Facebook to see your friends' challenges", new Game().Do("wait 4", "click challengesBtn", "wait 1.3"));
 		Game.Reply("getChallenges", "1_500_" + Sam + "_" + Kim);
 		Game.Reply("getMyChallenges", "0_500");
-		var game = ChallengeList();
-		string rows = game.Screen;
+		var game = new Game();
+		Assert.Contains("nothing: Connect with Facebook to see your friends' challenges", game.Do("wait 4", "click challengesBtn", "wait 1.3"));
+		string rows = game.Do("click menuConnectBtn", "wait 2");
+		Assert.Equal(2, Engine.All().Count(g => g.name == "challengeRow"));
 		Assert.Contains("title: Sam's Challenge\nhighscore: 7.5\nhighscorer: Kim", rows);
 		Assert.Contains("title: Kim's Challenge\nhighscore: 6.0", rows);
 		Assert.True(Game.Find("new#1").activeSelf);
@@ -36,7 +37,7 @@ public class OnlineTests {
 		Assert.Equal(Vector2.zero, ((RectTransform)Game.Find("myChallenges").transform).anchoredPosition);
 		Assert.Contains("nothing: \n", game.Do("click friendsTab"));
 
-		Assert.Contains("[anim] menuPanel: slideDown", game.Do("click challengeRow#1 onChallengeClick"));
+		Assert.Contains("[anim] menuPanel: slideDown", game.Do("click challengeRow#1"));
 		Assert.Equal(Params, PlayerPrefs.GetString("challengeParams"));
 		Assert.Equal(7.5f, PlayerPrefs.GetFloat("challengeHighscore"));
 		Assert.Equal("100002", PlayerPrefs.GetString("challengerId"));
@@ -119,6 +120,7 @@ public class OnlineTests {
 		game.SignIn();
 		game.Do("click challengesBtn", "wait 1.3", "click newChallengeBtn", "wait 1.3");
 		Assert.True(Game.Find("setupView").activeSelf);
+		Assert.Equal(new Vector3(0, 0.11f, 25), Game.Get<aimScript>("aimField").aimIndicator.position);
 		game.Do("swipe 300 300 350 350 400 400 450 420");
 		game.Do("click addWallBtn", "click addWallBtn", "click removeWallBtn", "click addWallBtn", "click wallRightBtn", "click wallDoneBtn", "wait 0.5", "click readyBtn");
 		Vector3 ball = Game.Find("ballContainer").transform.position;
@@ -149,8 +151,8 @@ public class OnlineTests {
 		var game = new Game();
 		game.SignIn();
 		PlayerPrefs.SetFloat("timeoutScore", 42f);
-		Assert.Contains("bestScore: 42", game.Do("click timeoutBtn", "wait 1.3"));
-		string rows = game.Do("click leaderboardBtn", "wait 0.1");
+		string rows = game.Do("click timeoutBtn", "wait 1.4");
+		Assert.Contains("bestScore: 42", rows);
 		Assert.Contains("rank: #1\nname: Sam\nscore: 48.5", rows);
 		Assert.Contains("rank: #3\nname: Kim\nscore: 37.2", rows);
 		Assert.Contains("rank: #1\nname: Zoé\nscore: 99.5", rows);
@@ -165,10 +167,10 @@ public class OnlineTests {
 		Assert.Equal(0, global.anchoredPosition.x);
 		Assert.Equal("global", Game.Get<Image>("leaderboardToggle").sprite.name);
 
-		Assert.Contains("rank: #1\nname: Sam\nscore: 125\n", game.Do("click backBtn", "click crossbarBtn", "wait 1.3", "click leaderboardBtn", "wait 0.1"));
+		Assert.Contains("rank: #1\nname: Sam\nscore: 125\n", game.Do("click backBtn", "click crossbarBtn", "wait 1.4"));
 		var offline = new Game(online: false);
 		offline.SignIn();
-		Assert.Contains("nothing: An internet connection is required to see the leaderboard", offline.Do("click crossbarBtn", "wait 1.3", "click leaderboardBtn", "wait 0.1"));
+		Assert.Contains("nothing: An internet connection is required to see the leaderboard", offline.Do("click crossbarBtn", "wait 1.4"));
 	}
 
 	static string DCResult(int rank) => "2026-12-13 12:00_2026-12-13_2026-12-12_" + rank + "_100003*" + B64("Kim") + "_100002*" + B64("Sam");

@@ -259,6 +259,7 @@ namespace UnityEngine {
 					object v = f.GetValue(from);
 					if (v is Object o && map.TryGetValue(o, out Object m)) v = m;
 					else if (v is Material mat) v = new Material { mainTexture = mat.mainTexture, mainTextureOffset = mat.mainTextureOffset };
+					else if (v is Events.UnityEvent ev) v = ev.Copy(map);
 					else if (v is Array a && typeof(Object).IsAssignableFrom(a.GetType().GetElementType())) {
 						Array b = (Array)a.Clone();
 						for (int i = 0; i < b.Length; i++)

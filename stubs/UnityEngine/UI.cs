@@ -83,5 +83,13 @@ namespace UnityEngine.Events {
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => listeners.Add(call);
 		public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
+
+		// A copied object's event: a listener on a component inside the copy calls the copy's component.
+		internal UnityEvent Copy(Dictionary<Object, Object> map) {
+			var copy = new UnityEvent();
+			foreach (UnityAction a in listeners)
+				copy.listeners.Add(a.Target is Object o && map.TryGetValue(o, out Object c) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), c, a.Method) : a);
+			return copy;
+		}
 	}
 }
