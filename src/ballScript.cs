@@ -105,9 +105,7 @@ public class ballScript : MonoBehaviour {
 						
 						if (points2D [0].y + 0.5f <= points2D [points2D.Count - 1].y) {
 						
-								if (targetMulti == null) {
-									playable = false;
-								}
+								playable = false;
 						
 								Vector2 halfWay = Vector2.Lerp (points2D [0], points2D [points2D.Count - 1], 0.5f);
 								Vector2 middlePoint = points2D [0];

@@ -119,9 +119,9 @@ public class MultiplayerTests {
 
 		game = Match(1);
 		target = Game.Get<TargetMultiplayer>("goal");
-		game.Kick();
+		game.Do(Game.Swipe);
 		Assert.DoesNotContain("shoot", game.Kick());
-		game.Do("wait 1.4");
+		game.Do("wait 2");
 		Assert.Equal(4, target.shotsLeft);
 		Game.Reply("Multiplayer.checkOppShot", Shot);
 		game.Do("wait 3.7");
