@@ -34,12 +34,12 @@ public static class Host {
 		try {
 			switch (w[0]) {
 				case "click": Click(w); break;
-				case "swipe": Swipe(w.Skip(1).Select(float.Parse).ToArray()); break;
-				case "hit": Engine.Hit(Find("ball"), Find(w[1]), new Vector3(float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4]))); break;
+				case "swipe": Swipe(w.Skip(1).Select(Number).ToArray()); break;
+				case "hit": Engine.Hit(Find("ball"), Find(w[1]), new Vector3(Number(w[2]), Number(w[3]), Number(w[4]))); break;
 				case "type": Find(w[1]).GetComponent<InputField>().text = string.Join(" ", w.Skip(2)); break;
 				case "select": Find(w[1]).GetComponent<Dropdown>().value = int.Parse(w[2]); break;
 				case "key" when w[1] == "escape": Engine.Key(KeyCode.Escape); break;
-				case "wait": Engine.Run(float.Parse(w[1])); break;
+				case "wait": Engine.Run(Number(w[1])); break;
 				case "quit": Application.Quit(); break;
 				default: throw new ArgumentException("unknown command");
 			}
@@ -49,6 +49,9 @@ public static class Host {
 		}
 		Engine.Flush();
 	}
+
+	// Commands write numbers with a decimal point, whatever the device's culture.
+	static float Number(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
 	static GameObject Find(string name) {
 		string[] p = name.Split('#');

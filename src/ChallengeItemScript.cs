@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System;
+using System.Globalization;
 
 public class ChallengeItemScript : MonoBehaviour {
 	
@@ -32,7 +33,7 @@ public class ChallengeItemScript : MonoBehaviour {
 		byte[] data = Convert.FromBase64String(challenge[1]);
 		userName = System.Text.Encoding.UTF8.GetString(data);
 		parms=challenge[2];
-		highScore=float.Parse(challenge[3]);
+		highScore=float.Parse(challenge[3], CultureInfo.InvariantCulture);
 		byte[] data2 = Convert.FromBase64String(challenge[4]);
 		highScorer = System.Text.Encoding.UTF8.GetString(data2);
 		challengerId=challenge[5];
@@ -75,6 +76,8 @@ public class ChallengeItemScript : MonoBehaviour {
 
 	IEnumerator downloadAvatar(WWW www,string id){
 		yield return www;
+		if (www.error != null)
+			yield break;
 		Texture2D tex = new Texture2D(32, 32, TextureFormat.RGB24, false);
         www.LoadImageIntoTexture(tex);
 		avatar.sprite= Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero );

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Facebook.Unity;
+using System.Globalization;
 
 public class ChallengeOnlineScript : MonoBehaviour {
 
@@ -29,7 +30,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 	}
 	IEnumerator addChallengeCo()
 	{
-		string url = "http://freekick.example/FreeKickKings/funcs/addChallenge.php?id="+PlayerPrefs.GetString("userId")+"&params="+getParams()+"&score="+target.getFinalScore();
+		string url = "http://freekick.example/FreeKickKings/funcs/addChallenge.php?id="+PlayerPrefs.GetString("userId")+"&params="+getParams()+"&score="+target.getFinalScore().ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(url);
 		yield return www;
 		if(www.error==null){
@@ -42,7 +43,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		string challengerId = PlayerPrefs.GetString("challengerId");
 		string highscorerId = PlayerPrefs.GetString("highscorerId");
 		string userId = PlayerPrefs.GetString("userId");
-		string url = "http://freekick.example/FreeKickKings/funcs/updateChallenge.php?id="+PlayerPrefs.GetString("challengeId")+"&userId="+PlayerPrefs.GetString("userId")+"&score="+score;
+		string url = "http://freekick.example/FreeKickKings/funcs/updateChallenge.php?id="+PlayerPrefs.GetString("challengeId")+"&userId="+PlayerPrefs.GetString("userId")+"&score="+score.ToString(CultureInfo.InvariantCulture);
 		WWW www = new WWW(url);
 		StartCoroutine(WaitForRequest(www));
 		StartCoroutine(sendAppRequests(userId,challengerId,highscorerId));
@@ -122,15 +123,15 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		int mi = int.Parse(parts[3]);
 
 		string[] bpv = bp.Split(',');
-		Vector3 bv = new Vector3(float.Parse(bpv[0]),float.Parse(bpv[1]),float.Parse(bpv[2]));
+		Vector3 bv = new Vector3(float.Parse(bpv[0], CultureInfo.InvariantCulture),float.Parse(bpv[1], CultureInfo.InvariantCulture),float.Parse(bpv[2], CultureInfo.InvariantCulture));
 		ballContainer.setPosition(bv);
 
 		string[] tpv = tp.Split(',');
-		Vector3 tv = new Vector3(float.Parse(tpv[0]),float.Parse(tpv[1]),float.Parse(tpv[2]));
+		Vector3 tv = new Vector3(float.Parse(tpv[0], CultureInfo.InvariantCulture),float.Parse(tpv[1], CultureInfo.InvariantCulture),float.Parse(tpv[2], CultureInfo.InvariantCulture));
 		target.setTargetPos(tv);
 
 		string[] mpv = mp.Split(',');
-		Vector3 mv = new Vector3(float.Parse(mpv[0]),float.Parse(mpv[1]),float.Parse(mpv[2]));
+		Vector3 mv = new Vector3(float.Parse(mpv[0], CultureInfo.InvariantCulture),float.Parse(mpv[1], CultureInfo.InvariantCulture),float.Parse(mpv[2], CultureInfo.InvariantCulture));
 
 		manq.setManq(mi,mv);
 
@@ -142,9 +143,9 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		targetPos = target.getTargetPos();
 		maqPos = manq.getManqPos();
 		maqNb = manq.getManqNumber();
-		string ballPosS = ballPos.x+","+ballPos.y+","+ballPos.z;
-		string tP = targetPos.x+","+targetPos.y+","+targetPos.z;
-		string mP = maqPos.x+","+maqPos.y+","+maqPos.z;
+		string ballPosS = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", ballPos.x, ballPos.y, ballPos.z);
+		string tP = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", targetPos.x, targetPos.y, targetPos.z);
+		string mP = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", maqPos.x, maqPos.y, maqPos.z);
 		return(ballPosS+"|"+tP+"|"+mP+"|"+maqNb);
 	}
 
@@ -157,11 +158,11 @@ public class ChallengeOnlineScript : MonoBehaviour {
 		int mi = int.Parse(parts[2]);
 
 		string[] bpv = bp.Split(',');
-		Vector3 bv = new Vector3(float.Parse(bpv[0]),float.Parse(bpv[1]),float.Parse(bpv[2]));
+		Vector3 bv = new Vector3(float.Parse(bpv[0], CultureInfo.InvariantCulture),float.Parse(bpv[1], CultureInfo.InvariantCulture),float.Parse(bpv[2], CultureInfo.InvariantCulture));
 		ballContainer.setPosition(bv);
 
 		string[] tpv = tp.Split(',');
-		Vector3 tv = new Vector3(float.Parse(tpv[0]),float.Parse(tpv[1]),float.Parse(tpv[2]));
+		Vector3 tv = new Vector3(float.Parse(tpv[0], CultureInfo.InvariantCulture),float.Parse(tpv[1], CultureInfo.InvariantCulture),float.Parse(tpv[2], CultureInfo.InvariantCulture));
 		targetDC.setTargetPos(tv);
 
 		manq.setManq(mi);
@@ -169,7 +170,7 @@ public class ChallengeOnlineScript : MonoBehaviour {
 	}
 
 	public void setDCscore(float score){
-		string completeURL = "http://freekick.example/FreeKickKings/funcs/DC.php?op=add&userId="+PlayerPrefs.GetString("userId")+"&score="+score+"&date="+PlayerPrefs.GetString("currentDCRewardDate");
+		string completeURL = "http://freekick.example/FreeKickKings/funcs/DC.php?op=add&userId="+PlayerPrefs.GetString("userId")+"&score="+score.ToString(CultureInfo.InvariantCulture)+"&date="+PlayerPrefs.GetString("currentDCRewardDate");
 		WWW www = new WWW(completeURL);
 		StartCoroutine(WaitForRequest(www));
 	}

@@ -197,7 +197,7 @@ public class MainOnlineScript : MonoBehaviour {
             PlayerPrefs.SetString("userName", name);
             setUserUI();
 
-            string url = "http://game-server.example/FreeKickKings/funcs/addUser.php?id=" + WWW.EscapeURL(id) + "&name=" + WWW.EscapeURL(name) + "&email=" + WWW.EscapeURL(mail) + "&gender=" + WWW.EscapeURL(gender) + "&ageRange=" + WWW.EscapeURL(ageRange);
+            string url = "https://game-server.example/FreeKickKings/funcs/addUser.php?id=" + WWW.EscapeURL(id) + "&name=" + WWW.EscapeURL(name) + "&email=" + WWW.EscapeURL(mail) + "&gender=" + WWW.EscapeURL(gender) + "&ageRange=" + WWW.EscapeURL(ageRange);
             WWW www = new WWW(url);
             StartCoroutine(WaitForLogin(www));
 
@@ -256,6 +256,8 @@ public class MainOnlineScript : MonoBehaviour {
     IEnumerator getProfilePicFromServer(WWW www)
     {
         yield return www;
+        if (www.error != null)
+            yield break;
         Texture2D tex = new Texture2D(32, 32, TextureFormat.RGB24, false);
         www.LoadImageIntoTexture(tex);
         myAvatar.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
@@ -266,8 +268,8 @@ public class MainOnlineScript : MonoBehaviour {
 
     IEnumerator WaitForLogin(WWW www)
     {
-        StartCoroutine(updateServerCoins());
         yield return www;
+        StartCoroutine(updateServerCoins());
     }
 
     IEnumerator updateServerCoins()

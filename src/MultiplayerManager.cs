@@ -126,6 +126,12 @@ public class MultiplayerManager : MonoBehaviour
                 }
             }
         }
+        else
+        {
+            Toast.show(LanguageManager.lang.error_internet);
+            overlay.hide();
+            matchLoading.gameObject.SetActive(false);
+        }
     }
 
 
@@ -194,7 +200,7 @@ public class MultiplayerManager : MonoBehaviour
 
             // shotNb counts up from 4 - shotsLeft, so shotsLeft is expected to start at 4.
             string url = "http://dallano.example/FreeKickKings/funcs/Multiplayer.php?op=addShotData&idMatch=" + matchId +
-                "&playerNb=" + playerNb + "&shotData=" + target.ball.getShotData() + "&score=" + target.LastShotScore + "&shotNb=" + (4 - target.shotsLeft);
+                "&playerNb=" + playerNb + "&shotData=" + target.ball.getShotData() + "&score=" + target.LastShotScore.ToString(System.Globalization.CultureInfo.InvariantCulture) + "&shotNb=" + (4 - target.shotsLeft);
             WWW www = new WWW(url);
         }
 

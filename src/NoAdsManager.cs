@@ -4,6 +4,7 @@ using Facebook.Unity;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Sells ad-free time for coins; "noAds" holds the UTC time the ad-free period ends, stored as
@@ -25,18 +26,18 @@ public class NoAdsManager : MonoBehaviour
         if(!PlayerPrefs.HasKey("lastAdShow"))
         {
             // Sets the first ad time two minutes from first launch.
-            PlayerPrefs.SetString("lastAdShow", DateTime.UtcNow.AddMinutes(2).ToString());
+            PlayerPrefs.SetString("lastAdShow", DateTime.UtcNow.AddMinutes(2).ToString(CultureInfo.InvariantCulture));
         }
 
         if(!PlayerPrefs.HasKey("noAds"))
         {
             // Defaults to now, so new players have no ad-free time left.
-            PlayerPrefs.SetString("noAds", DateTime.UtcNow.ToString());
+            PlayerPrefs.SetString("noAds", DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
         }
 
-        // Stored with DateTime.ToString and parsed with the current culture; the text is read as
-        // local time but compared with UtcNow.
-        DateTime noAdsEnd = DateTime.Parse(PlayerPrefs.GetString("noAds"));
+        // Stored and parsed in the invariant culture; the text is read as local time but compared
+        // with UtcNow.
+        DateTime noAdsEnd = DateTime.Parse(PlayerPrefs.GetString("noAds"), CultureInfo.InvariantCulture);
         TimeSpan ts = noAdsEnd - DateTime.UtcNow;
 
         if(ts.TotalMinutes > 0)
@@ -73,7 +74,7 @@ public class NoAdsManager : MonoBehaviour
             onNoAdsEvent("hour");
             coinsPanel.changeCoins(-200);
             // A purchase replaces the end time; remaining time is not added to it.
-            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddHours(1).ToString());
+            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddHours(1).ToString(CultureInfo.InvariantCulture));
             noAdsBtn.SetActive(false);
             remainingGO.SetActive(true);
             remainingTxt.text = "60 " + LanguageManager.lang.minutes;
@@ -95,7 +96,7 @@ public class NoAdsManager : MonoBehaviour
         {
             onNoAdsEvent("day");
             coinsPanel.changeCoins(-1000);
-            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddDays(1).ToString());
+            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddDays(1).ToString(CultureInfo.InvariantCulture));
             noAdsBtn.SetActive(false);
             remainingGO.SetActive(true);
             remainingTxt.text = "24 " + LanguageManager.lang.hours;
@@ -116,7 +117,7 @@ public class NoAdsManager : MonoBehaviour
         {
             onNoAdsEvent("week");
             coinsPanel.changeCoins(-10000);
-            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddDays(7).ToString());
+            PlayerPrefs.SetString("noAds", DateTime.UtcNow.AddDays(7).ToString(CultureInfo.InvariantCulture));
             noAdsBtn.SetActive(false);
             remainingGO.SetActive(true);
             remainingTxt.text = "168 " + LanguageManager.lang.hours;

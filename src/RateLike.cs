@@ -161,7 +161,6 @@ public class RateLike : MonoBehaviour
         else
         {
             string s = field.text;
-            field.text = string.Empty;
 
             StartCoroutine(sendFeedbackCoroutine(s));
         }
@@ -206,12 +205,13 @@ public class RateLike : MonoBehaviour
                 isRating = false;
             }
 
+            field.text = string.Empty;
             overlay.hide();
             feedbackWindow.hide();
         }
         else
         {
-            // On failure the window stays open, but the text has already been cleared.
+            // On failure the window stays open with the text.
             Toast.show(LanguageManager.lang.error_internet);
         }
     }

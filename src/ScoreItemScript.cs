@@ -11,7 +11,7 @@ public class ScoreItemScript : DCScoreItemScript {
 	public Text scoreTxt;
 
 	public void initializeTimeoutItem(int r,string[] scoreItem){
-		initializeRow(r,scoreItem,float.Parse(scoreItem[2]).ToString("0.0"));
+		initializeRow(r,scoreItem,float.Parse(scoreItem[2], System.Globalization.CultureInfo.InvariantCulture).ToString("0.0"));
 	}
 
 	public void initializeCrossbarItem(int r,string[] scoreItem){

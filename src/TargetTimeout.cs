@@ -133,7 +133,7 @@ public class TargetTimeout : MonoBehaviour {
 		}
 	}
 	private void updateScore(){
-		string url = "http://scores.example/FreeKickKings/funcs/updateTimeoutScore.php?idUser=" + PlayerPrefs.GetString ("userId") + "&score=" + getFinalScore();
+		string url = "http://scores.example/FreeKickKings/funcs/updateTimeoutScore.php?idUser=" + PlayerPrefs.GetString ("userId") + "&score=" + getFinalScore().ToString(System.Globalization.CultureInfo.InvariantCulture);
 		WWW www = new WWW (url);
 		StartCoroutine (WaitForRequest (www));
 	}

@@ -164,7 +164,7 @@ public class TheCrossBar : MonoBehaviour {
 	}
 
 	void OnCollisionEnter(Collision col){
-		if (col.gameObject.CompareTag ("b")) {
+		if (col.gameObject.CompareTag ("b") && !spriteSet) {
 			onHit ();
 		} 
 	}

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using System.Globalization;
 
 public class ballScript : MonoBehaviour {
 
@@ -194,7 +195,7 @@ public class ballScript : MonoBehaviour {
 
 	//multiplayer
 	public string getShotData(){
-		string s = curveTarget + "*" + curveForce +"*" +  curveDirection;
+		string s = string.Format (CultureInfo.InvariantCulture, "({0:R},{1:R},{2:R})*{3:R}*({4:R},{5:R},{6:R})", curveTarget.x, curveTarget.y, curveTarget.z, curveForce, curveDirection.x, curveDirection.y, curveDirection.z);
 		return  s.Replace(" ", string.Empty);
 	}
 				
@@ -203,12 +204,12 @@ public class ballScript : MonoBehaviour {
 				string[] parts = data.Split ('*');
 				
 				string[] sTarget = (parts [0].Substring (1, parts [0].Length - 2)).Split (',');
-				curveTarget = new Vector3 (float.Parse (sTarget [0]), float.Parse (sTarget [1]), float.Parse (sTarget [2]));
+				curveTarget = new Vector3 (float.Parse (sTarget [0], CultureInfo.InvariantCulture), float.Parse (sTarget [1], CultureInfo.InvariantCulture), float.Parse (sTarget [2], CultureInfo.InvariantCulture));
 				
-				curveForce = float.Parse (parts [1]);
+				curveForce = float.Parse (parts [1], CultureInfo.InvariantCulture);
 				
 				string[] sDirection = (parts [2].Substring (1, parts [2].Length - 2)).Split (',');
-				curveDirection = new Vector3 (float.Parse (sDirection [0]), float.Parse (sDirection [1]), float.Parse (sDirection [2]));
+				curveDirection = new Vector3 (float.Parse (sDirection [0], CultureInfo.InvariantCulture), float.Parse (sDirection [1], CultureInfo.InvariantCulture), float.Parse (sDirection [2], CultureInfo.InvariantCulture));
 				StartCoroutine (performRemoteShot ());
 		}
 

@@ -12,7 +12,7 @@ public class crossbar : MonoBehaviour {
 
 	void OnCollisionEnter(Collision col){
 		if (col.gameObject.name == "ball") {
-			audioSource.volume = col.relativeVelocity.magnitude * 0.039f;
+			audioSource.volume = PlayerPrefs.GetFloat ("sfxVolume") * col.relativeVelocity.magnitude * 0.039f;
 			audioSource.Play ();
 		}
 	}

@@ -2,6 +2,7 @@
 // replies a test writes, the host's scenes and commands; collects what the screen shows.
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -24,6 +25,8 @@ public sealed class Game {
 		requests.Clear();
 		Environment.SetEnvironmentVariable("WWW_PROXY", online ? proxy : "http://127.0.0.1:" + FreePort());
 		Environment.SetEnvironmentVariable("FYBER_REWARD", null);
+		// The device's culture, as the engine stand-in sets it; a test may change it after this.
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		this.data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"), "Data");
 		Engine.Reset(this.data);
 		Engine.output = screen;

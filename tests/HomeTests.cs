@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -39,7 +40,8 @@ public class HomeTests {
 		Assert.Contains("myCoins: 867725612", login);
 		Assert.False(Game.Find("connectReward").activeInHierarchy);
 		Assert.NotNull(Game.Sent("addUser.php?id=100001&name=Alex&email=100001%40example.com&gender=male&ageRange=21%2B"));
-		Assert.NotNull(Game.Sent("updateCoins.php?idUser=100001&coins=867725562"));
+		Assert.NotNull(Game.Sent("updateCoins.php?idUser=100001&coins=867725612"));
+		Assert.True(Array.FindIndex(Game.Requests, r => r.Contains("addUser")) < Array.FindIndex(Game.Requests, r => r.Contains("updateCoins")));
 		Assert.True(File.Exists(Path.Combine(game.data, "../avatars/100001")));
 
 		string reset = game.Do("click settingsBtn", "click disconnectBtn");
@@ -177,6 +179,7 @@ public class HomeTests {
 		Assert.Contains("[anim] earnCoins: earnCoinsShow", game.Do("click noAdsBtn", "click hourBtn"));
 		Assert.Equal(199, PlayerPrefs.GetInt("coins"));
 		PlayerPrefs.SetInt("coins", 1100);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		string day = game.Do("click dayBtn", "wait 2");
 		Assert.Contains("noAdsTimeLeft: 24 hours", day);
 		Assert.Equal(100, PlayerPrefs.GetInt("coins"));
@@ -273,8 +276,8 @@ public class HomeTests {
 		Assert.Equal(0.6f, Game.Get<AudioSource>("crossbar").volume);
 		Assert.Equal(0.6f, Game.Get<AudioSource>("kick").volume);
 		Game.Get<Rigidbody>("ball").velocity = new Vector3(0, 0, 10);
-		Assert.Contains("[sound] crossbar at volume 0.39", game.Do("hit crossbar 0 2.44 50"));
+		Assert.Contains("[sound] crossbar at volume 0.23", game.Do("hit crossbar 0 2.44 50"));
 		Game.Get<Rigidbody>("ball").velocity = new Vector3(0, 0, 20);
-		Assert.Contains("[sound] crossbar at volume 0.78", game.Do("hit crossbar 0 2.44 50"));
+		Assert.Contains("[sound] crossbar at volume 0.47", game.Do("hit crossbar 0 2.44 50"));
 	}
 }

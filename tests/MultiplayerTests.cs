@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -78,6 +79,15 @@ public class MultiplayerTests {
 		Game.Reply("Multiplayer.checkPlayer2", "100002*42*striker");
 		Assert.DoesNotContain("[scene]", game.Do("wait 3"));
 		Assert.Equal(polls, Game.Requests.Count(r => r.Contains("op=checkPlayer2")));
+
+		Game.Reply("Multiplayer.checkPlayer2", "0*0*0");
+		game = Menu();
+		game.Do("click playBtn", "wait 1.5");
+		System.Environment.SetEnvironmentVariable("WWW_PROXY", "http://127.0.0.1:9");
+		string lost = game.Do("wait 1.5");
+		Assert.Contains("toast: Please check your internet connection", lost);
+		Assert.Contains("[hide] matchLoading", lost);
+		Assert.False(Game.Find("overlay").activeSelf);
 	}
 
 	[Fact]
@@ -131,9 +141,11 @@ public class MultiplayerTests {
 	[Fact]
 	public void AShotWrittenByGetShotDataIsReplayedByRemoteShot() {
 		var game = Match(1);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		var ball = Game.Get<ballScript>("ball");
 		game.Kick();
 		string data = ball.getShotData();
+		Assert.Matches(@"^\(-?\d+\.\d{2,}", data);
 		game.Do("wait 2");
 		ball.remoteShot(data);
 		game.Do("wait 0.6");
@@ -146,7 +158,7 @@ public class MultiplayerTests {
 		Assert.DoesNotContain("countdownWarning", game.Do("wait 9.9"));
 		Assert.Contains("[show] countdownWarning", game.Do("wait 0.2"));
 		game.Do("wait 9");
-		Assert.NotNull(Game.Sent("Multiplayer.php?op=addShotData&idMatch=42&playerNb=1&shotData=(10.0,10.0,50.0)*0.2*(0.0,0.0,0.0)&score=0&shotNb=0"));
+		Assert.NotNull(Game.Sent("Multiplayer.php?op=addShotData&idMatch=42&playerNb=1&shotData=(10,10,50)*0.2*(0,0,0)&score=0&shotNb=0"));
 		Assert.False(Game.Find("countdownWarning").activeSelf);
 	}
 

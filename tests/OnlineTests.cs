@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -26,10 +27,11 @@ public class OnlineTests {
 		Game.Reply("getMyChallenges", "0_500");
 		var game = new Game();
 		Assert.Contains("nothing: Connect with Facebook to see your friends' challenges", game.Do("wait 4", "click challengesBtn", "wait 1.3"));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		string rows = game.Do("click menuConnectBtn", "wait 2");
 		Assert.Equal(2, Engine.All().Count(g => g.name == "challengeRow"));
-		Assert.Contains("title: Sam's Challenge\nhighscore: 7.5\nhighscorer: Kim", rows);
-		Assert.Contains("title: Kim's Challenge\nhighscore: 6.0", rows);
+		Assert.Contains("title: Sam's Challenge\nhighscore: 7,5\nhighscorer: Kim", rows);
+		Assert.Contains("title: Kim's Challenge\nhighscore: 6,0", rows);
 		Assert.True(Game.Find("new#1").activeSelf);
 		Assert.False(Game.Find("new#2").activeSelf);
 		Assert.Equal("500", PlayerPrefs.GetString("lastCheck"));
@@ -108,6 +110,7 @@ public class OnlineTests {
 	public void ChallengeParamsWrittenByGetParamsAreReadBackBySetParams() {
 		var game = FriendsChallenge("100002", "Kim");
 		var online = Game.Get<ChallengeOnlineScript>("challengeOnline");
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		Assert.Equal(Params, online.getParams());
 		online.setParams("3,0.11,20|-1,0.5,50|2,0.11,29|2");
 		game.Do("wait 0.1");
@@ -117,6 +120,7 @@ public class OnlineTests {
 	[Fact]
 	public void ANewChallengeIsSetUpShotAndSent() {
 		var game = new Game();
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		game.SignIn();
 		game.Do("click challengesBtn", "wait 1.3", "click newChallengeBtn", "wait 1.3");
 		Assert.True(Game.Find("setupView").activeSelf);

@@ -24,12 +24,13 @@ public class PlayTests {
 		Assert.Contains("time: 59", kick);
 		Assert.True(Game.Get<CameraScript>("Main Camera").getFollow());
 		Assert.True(Game.Get<Rigidbody>("ball").velocity.z > 0);
-		Assert.EndsWith("*(1.0,0.0,0.0)", ball.getShotData());
+		Assert.EndsWith("*(1,0,0)", ball.getShotData());
 		Vector3 aim = ball.transform.forward;
 		Assert.True(aim.x > 0 && aim.y > 0);
 
 		game.Do("wait 2", "swipe 640 152 660 230 680 300 690 360 690 410", "wait 0.6");
-		Assert.EndsWith("*" + (Game.Find("ballContainer").transform.right * -1).ToString().Replace(" ", ""), ball.getShotData());
+		Vector3 bend = Game.Find("ballContainer").transform.right * -1;
+		Assert.EndsWith($"*({bend.x:R},{bend.y:R},{bend.z:R})", ball.getShotData());
 		game.Do("wait 2");
 		foreach (string miss in new[] { "swipe 100 152 645 230 655 300 670 360 690 410", "swipe 640 410 640 300 640 230 640 152", "swipe 640 152 640 410" })
 			Assert.DoesNotContain("shoot", game.Do(miss, "wait 1"));

@@ -189,7 +189,8 @@ namespace UnityEngine {
 			if (!clients.TryGetValue(proxy, out HttpClient client))
 				clients[proxy] = client = new HttpClient(proxy == string.Empty ? new HttpClientHandler { UseProxy = false }
 					: new HttpClientHandler { Proxy = new WebProxy(proxy), UseProxy = true }) { Timeout = TimeSpan.FromSeconds(10) };
-			request = client.GetAsync(url);
+			// The server stand-in speaks plain HTTP: through it, an https address is asked for as http.
+			request = client.GetAsync(proxy != string.Empty && url.StartsWith("https://") ? "http://" + url.Substring(8) : url);
 		}
 
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);

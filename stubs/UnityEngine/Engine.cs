@@ -385,7 +385,7 @@ namespace UnityEngine {
 					foreach (string line in File.ReadAllLines(path)) {
 						string[] p = line.Split('\t');
 						string v = Uri.UnescapeDataString(p[2]);
-						values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v) : p[0] == "f" ? float.Parse(v) : (object)v;
+						values[Uri.UnescapeDataString(p[1])] = p[0] == "i" ? int.Parse(v) : p[0] == "f" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
 					}
 				return values;
 			}
@@ -395,7 +395,7 @@ namespace UnityEngine {
 
 		public static void Save() => File.WriteAllLines(file, Values.Select(p =>
 			(p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(p.Key) + "\t" +
-			Uri.EscapeDataString(p.Value is float f ? f.ToString("R") : p.Value.ToString())));
+			Uri.EscapeDataString(p.Value is float f ? f.ToString("R", CultureInfo.InvariantCulture) : p.Value.ToString())));
 
 		static void Set(string key, object v) { Values[key] = v; Save(); }
 		public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
