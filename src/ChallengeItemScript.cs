@@ -25,7 +25,7 @@ public class ChallengeItemScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		((RectTransform)GetComponent<RectTransform> ()).localScale = Vector3.one;
+		GetComponent<RectTransform> ().localScale = Vector3.one;
 	}
 	
 	public void initializeItem(string[] challenge){

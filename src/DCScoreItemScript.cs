@@ -27,7 +27,7 @@ public class DCScoreItemScript : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		((RectTransform)GetComponent<RectTransform> ()).localScale = Vector3.one;
+		GetComponent<RectTransform> ().localScale = Vector3.one;
 	}
 	
 	public void initializeItem(int r,string[] scoreItem){
@@ -48,8 +48,7 @@ public class DCScoreItemScript : MonoBehaviour {
 		
 		id=scoreItem[0];
 		byte[] data = Convert.FromBase64String(scoreItem[1]);
-		string decodedText = System.Text.Encoding.UTF8.GetString(data);
-		userName=decodedText;
+		userName=System.Text.Encoding.UTF8.GetString(data);
 		int reward;
 		if(r==1){
 			reward=2000;

@@ -29,7 +29,7 @@ public class EarnCoins : MonoBehaviour {
 		anim = GetComponent<Animator> ();
 
 		String appId =  "YOUR_FYBER_APP_ID";
-		Settings settings = Fyber.With(appId)
+		Fyber.With(appId)
 		.WithSecurityToken("YOUR_FYBER_SECURITY_TOKEN")
 		.Start();
 

@@ -213,7 +213,7 @@ public class MainOnlineScript : MonoBehaviour {
         myName.text = name;
         if (myAvatar != null) {
             FileInfo fi = new FileInfo(Application.dataPath + "/../avatars/" + id);
-            if (fi != null && fi.Exists) {
+            if (fi.Exists) {
                 var fileData = File.ReadAllBytes(Application.dataPath + "/../avatars/" + id);
                 Texture2D pic = new Texture2D(128, 128, TextureFormat.RGB24, false);
                 pic.LoadImage(fileData);
@@ -289,7 +289,7 @@ public class MainOnlineScript : MonoBehaviour {
                 string[] ids = new string[friendList.Count];
                 int j = 0;
                 foreach (object friend in friendList) {
-                    var entry = (Dictionary<string, object>)(friend);
+                    var entry = (Dictionary<string, object>)friend;
                     ids[j] = entry["id"].ToString();
                     j++;
                 }
@@ -367,7 +367,7 @@ public class MainOnlineScript : MonoBehaviour {
                 string[] ids = new string[friendList.Count];
                 int j = 0;
                 foreach (object friend in friendList) {
-                    var entry = (Dictionary<string, object>)(friend);
+                    var entry = (Dictionary<string, object>)friend;
                     ids[j] = entry["id"].ToString();
                     j++;
                 }
@@ -425,7 +425,7 @@ public class MainOnlineScript : MonoBehaviour {
                 string[] ids = new string[friendList.Count];
                 int j = 0;
                 foreach (object friend in friendList) {
-                    var entry = (Dictionary<string, object>)(friend);
+                    var entry = (Dictionary<string, object>)friend;
                     ids[j] = entry["id"].ToString();
                     j++;
                 }
@@ -494,7 +494,7 @@ public class MainOnlineScript : MonoBehaviour {
 
         yield return www;
 
-        if (String.IsNullOrEmpty (www.error) == true) {
+        if (String.IsNullOrEmpty (www.error)) {
             string[] data = www.text.Split('_');
             serverTime.text = "Server Time: " + data[0];
 
@@ -593,7 +593,7 @@ public class MainOnlineScript : MonoBehaviour {
                 string[] ids = new string[friendList.Count];
                 int j = 0;
                 foreach (object friend in friendList) {
-                    var entry = (Dictionary<string, object>)(friend);
+                    var entry = (Dictionary<string, object>)friend;
                     ids[j] = entry["id"].ToString();
                     j++;
                 }

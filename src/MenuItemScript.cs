@@ -31,10 +31,10 @@ public class MenuItemScript : MonoBehaviour
     {
         // An empty or missing pref splits to one empty name, so each array has at least one entry,
         // which may be a null sprite.
-        string[] players = (PlayerPrefs.GetString("players")).Split(',');
-        string[] fields = (PlayerPrefs.GetString("fields")).Split(',');
-        string[] balls = (PlayerPrefs.GetString("balls")).Split(',');
-        string[] decors = (PlayerPrefs.GetString("decors")).Split(',');
+        string[] players = PlayerPrefs.GetString("players").Split(',');
+        string[] fields = PlayerPrefs.GetString("fields").Split(',');
+        string[] balls = PlayerPrefs.GetString("balls").Split(',');
+        string[] decors = PlayerPrefs.GetString("decors").Split(',');
         
         playersImg = new Sprite[players.Length];
         for (int i = 0; i < players.Length; i++)

@@ -325,8 +325,7 @@ public class MultiplayerManager : MonoBehaviour
             {
                 waitingCountDownStarted = false;
                 CancelInvoke("waitingCountdown");
-                string shotData = www.text;
-                target.ball.remoteShot(shotData);
+                target.ball.remoteShot(www.text);
             }
 
         }

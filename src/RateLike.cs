@@ -160,9 +160,7 @@ public class RateLike : MonoBehaviour
         }
         else
         {
-            string s = field.text;
-
-            StartCoroutine(sendFeedbackCoroutine(s));
+            StartCoroutine(sendFeedbackCoroutine(field.text));
         }
 
     }

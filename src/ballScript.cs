@@ -148,8 +148,8 @@ public class ballScript : MonoBehaviour {
 					target.onBallShot ();
 				else if (targetTimeout != null)
 					targetTimeout.onBallShot ();
-				else if (this.crossbar != null)
-					this.crossbar.onBallShot ();
+				else if (crossbar != null)
+					crossbar.onBallShot ();
 				else if (targetDC != null)
 					targetDC.onBallShot ();
 				else if (targetMulti != null)
@@ -195,20 +195,19 @@ public class ballScript : MonoBehaviour {
 
 	//multiplayer
 	public string getShotData(){
-		string s = string.Format (CultureInfo.InvariantCulture, "({0:R},{1:R},{2:R})*{3:R}*({4:R},{5:R},{6:R})", curveTarget.x, curveTarget.y, curveTarget.z, curveForce, curveDirection.x, curveDirection.y, curveDirection.z);
-		return  s.Replace(" ", string.Empty);
+		return string.Format (CultureInfo.InvariantCulture, "({0:R},{1:R},{2:R})*{3:R}*({4:R},{5:R},{6:R})", curveTarget.x, curveTarget.y, curveTarget.z, curveForce, curveDirection.x, curveDirection.y, curveDirection.z);
 	}
 				
 	//get performed shot from remote player
 	public void remoteShot(string data){
 				string[] parts = data.Split ('*');
 				
-				string[] sTarget = (parts [0].Substring (1, parts [0].Length - 2)).Split (',');
+				string[] sTarget = parts [0].Substring (1, parts [0].Length - 2).Split (',');
 				curveTarget = new Vector3 (float.Parse (sTarget [0], CultureInfo.InvariantCulture), float.Parse (sTarget [1], CultureInfo.InvariantCulture), float.Parse (sTarget [2], CultureInfo.InvariantCulture));
 				
 				curveForce = float.Parse (parts [1], CultureInfo.InvariantCulture);
 				
-				string[] sDirection = (parts [2].Substring (1, parts [2].Length - 2)).Split (',');
+				string[] sDirection = parts [2].Substring (1, parts [2].Length - 2).Split (',');
 				curveDirection = new Vector3 (float.Parse (sDirection [0], CultureInfo.InvariantCulture), float.Parse (sDirection [1], CultureInfo.InvariantCulture), float.Parse (sDirection [2], CultureInfo.InvariantCulture));
 				StartCoroutine (performRemoteShot ());
 		}
