@@ -14,8 +14,8 @@ public class ChallengeOnlineScript : MonoBehaviour {
 
 	private Vector3 ballPos;
 	private Vector3 targetPos;
-	private Vector3 maqPos;
-	private int maqNb;
+	private Vector3 manqPos;
+	private int manqNb;
 
 	// Use this for initialization
 	void Start () {
@@ -141,12 +141,12 @@ public class ChallengeOnlineScript : MonoBehaviour {
 	public string getParams(){
 		ballPos = ballContainer.getPosition();
 		targetPos = target.getTargetPos();
-		maqPos = manq.getManqPos();
-		maqNb = manq.getManqNumber();
+		manqPos = manq.getManqPos();
+		manqNb = manq.getManqNumber();
 		string ballPosS = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", ballPos.x, ballPos.y, ballPos.z);
 		string tP = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", targetPos.x, targetPos.y, targetPos.z);
-		string mP = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", maqPos.x, maqPos.y, maqPos.z);
-		return(ballPosS+"|"+tP+"|"+mP+"|"+maqNb);
+		string mP = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", manqPos.x, manqPos.y, manqPos.z);
+		return ballPosS+"|"+tP+"|"+mP+"|"+manqNb;
 	}
 
 	public void setDCParams(string p){

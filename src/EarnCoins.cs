@@ -73,9 +73,9 @@ public class EarnCoins : MonoBehaviour {
 	
 	public void OnCurrencyResponse(VirtualCurrencyResponse response)
     {
-		int SC = (int)response.DeltaOfCoins;
-       if(SC>0){
-		   coinsPanel.changeCoins(SC);
+		int coins = (int)response.DeltaOfCoins;
+       if(coins>0){
+		   coinsPanel.changeCoins(coins);
 	   }
     }
 

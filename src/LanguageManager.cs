@@ -124,7 +124,7 @@ public class LanguageManager : MonoBehaviour {
 			resumeTxt.text = lang.resume;
 			modeMenuTxt.text = lang.modemenu;
 			mainMenuTxt.text = lang.mainmenu;
-			// preconition for menuOnPause
+			// precondition for menuOnPause
 			if (bannerTxt != null) {
 				bannerTxt.text = lang.banner;
 			}
@@ -137,7 +137,7 @@ public class LanguageManager : MonoBehaviour {
 			confirmTxt.text = lang.confirm;
 			notEnoughTxt.text = lang.not_enough;
 		}
-		// for updatePanak
+		// for updatePanel
 		if (cancelTxt != null) {
 			cancelTxt.text = lang.cancel;
 			updateBtnTxt.text = lang.update_game;

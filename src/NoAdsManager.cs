@@ -134,8 +134,8 @@ public class NoAdsManager : MonoBehaviour
 
     public void onNoAdsEvent(string period)
     {
-        var tutParams = new Dictionary<string, object>();
-        tutParams["period"] = period;
-        FB.LogAppEvent("noAds", null, tutParams);
+        var eventParams = new Dictionary<string, object>();
+        eventParams["period"] = period;
+        FB.LogAppEvent("noAds", null, eventParams);
     }
 }

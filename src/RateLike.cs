@@ -216,9 +216,9 @@ public class RateLike : MonoBehaviour
 
     private void onRateEvent(int stars)
     {
-        var tutParams = new Dictionary<string, object>();
-        tutParams["stars"] = stars;
-        FB.LogAppEvent("rating", null, tutParams);
+        var eventParams = new Dictionary<string, object>();
+        eventParams["stars"] = stars;
+        FB.LogAppEvent("rating", null, eventParams);
     }
 
     private void onLikeEvent()

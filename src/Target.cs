@@ -48,8 +48,8 @@ public class Target : MonoBehaviour {
 
 	public void setTargetPos(Vector3 p){
 		Vector3 localPos = transform.InverseTransformPoint(p);
-		Vector2 mtxEndOffset = new Vector2(localPos.x * offsetAdapter.x, localPos.z * offsetAdapter.y) + offsetZero;
-		rend.material.mainTextureOffset = mtxEndOffset;
+		Vector2 targetOffset = new Vector2(localPos.x * offsetAdapter.x, localPos.z * offsetAdapter.y) + offsetZero;
+		rend.material.mainTextureOffset = targetOffset;
 		targetPos = p;
 	}
 

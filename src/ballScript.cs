@@ -7,7 +7,7 @@ using System.Globalization;
 
 public class ballScript : MonoBehaviour {
 
-	private Vector3 Targetpoint;
+	private Vector3 targetPoint;
 	private Vector3 ballpos;
 	private bool shooting;
 	public static float curveLimit = 1f;
@@ -97,7 +97,7 @@ public class ballScript : MonoBehaviour {
 		RaycastHit hit;
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		if (Physics.Raycast (ray, out hit, 200, layerMask) && hit.collider.CompareTag("detec")){
-			Targetpoint = hit.point;
+			targetPoint = hit.point;
 		}
 	}
 
@@ -124,7 +124,7 @@ public class ballScript : MonoBehaviour {
 								curveDirection = (halfWay.x - middlePoint.x > 0) ? transform.right : transform.right * -1;
 								curveForce = angle;
 						
-								curveTarget = Targetpoint - angle * curveDirection * 8;
+								curveTarget = targetPoint - angle * curveDirection * 8;
 						
 						
 								playerScript.move ();
