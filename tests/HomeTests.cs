@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The jobs that start at home: start-up, the Facebook account, language, navigation, skins, coins, ad-free time,
+// What starts at home: start-up, the Facebook account, language, navigation, skins, coins, ad-free time,
 // like and rate, pause and sound.
 public class HomeTests {
 
