@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// The multiplayer match's target: "multiParams" places ball, target and wall; each shot's score adds to the
@@ -38,7 +39,7 @@ public class TargetMultiplayer : Target {
 
 	private Vector3 toVector(string s){
 		string[] v = s.Split (',');
-		return new Vector3 (float.Parse (v [0]), float.Parse (v [1]), float.Parse (v [2]));
+		return new Vector3 (float.Parse (v [0], CultureInfo.InvariantCulture), float.Parse (v [1], CultureInfo.InvariantCulture), float.Parse (v [2], CultureInfo.InvariantCulture));
 	}
 
 	public override void OnBallHit(Vector3 hitPos){

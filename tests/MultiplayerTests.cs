@@ -20,12 +20,14 @@ public class MultiplayerTests {
 		return game;
 	}
 
-	// A match found as player 1 or 2; the opponent's shots wait for a checkOppShot reply.
+	// A match found as player 1 or 2 on a phone with a decimal comma; the opponent's shots wait for a checkOppShot
+	// reply.
 	static Game Match(int player) {
-		Game.Reply("Multiplayer.find", player + "*42*striker*0,0.11,25|1,1,50|3");
+		Game.Reply("Multiplayer.find", player + "*42*striker*0,0.11,25|1.5,1,50|3");
 		Game.Reply("Multiplayer.checkPlayer2", "100002*42*striker");
 		Game.Reply("Multiplayer.checkOppShot", "");
 		var game = Menu();
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		game.Do("click playBtn", player == 1 ? "wait 1.1" : "wait 0");
 		return game;
 	}
@@ -99,10 +101,10 @@ public class MultiplayerTests {
 		string end = "";
 		for (int round = 0; round < 4; round++) {
 			game.Kick();
-			game.Do("hit goal 1.2 1 50", "wait 2");
+			game.Do("hit goal 1.7 1 50", "wait 2");
 			Assert.NotNull(Game.Sent("Multiplayer.php?op=addShotData&idMatch=42&playerNb=1&shotData=" + Game.Get<ballScript>("ball").getShotData() + "&score=9&shotNb=" + round));
 			Assert.Contains("[anim] striker: shoot", game.Do("wait 1.6"));
-			game.Do("hit goal 3 1 50");
+			game.Do("hit goal 3.5 1 50");
 			end = game.Do("wait 2");
 		}
 		Assert.Contains("myScore: 36", end);
@@ -141,7 +143,6 @@ public class MultiplayerTests {
 	[Fact]
 	public void AShotWrittenByGetShotDataIsReplayedByRemoteShot() {
 		var game = Match(1);
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		var ball = Game.Get<ballScript>("ball");
 		game.Kick();
 		string data = ball.getShotData();
