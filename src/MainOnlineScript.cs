@@ -31,7 +31,7 @@ public class MainOnlineScript : MonoBehaviour {
     public GameObject menuConnectBtn;
     public int sceneNum;  // -1: menu, 0: challenge, 1: timeout, 2: crossbar, 3: DC, 4: Multi
 
-    string id = string.Empty, name = string.Empty;
+    string id = string.Empty, userName = string.Empty;
     int fbConnectReward = 50;
     bool menuScene, tapInterval;
     System.Action[] showScoreMethods;
@@ -139,9 +139,9 @@ public class MainOnlineScript : MonoBehaviour {
         if (FB.IsLoggedIn && !PlayerPrefs.HasKey("userId"))
             FB.LogOut();
         if (FB.IsLoggedIn && PlayerPrefs.HasKey("userId")) {
-            name = PlayerPrefs.GetString("userName");
+            userName = PlayerPrefs.GetString("userName");
             id = PlayerPrefs.GetString("userId");
-            myName.text = name;
+            myName.text = userName;
             myCoins.text = PlayerPrefs.GetInt("coins") + string.Empty;
             if (!menuScene)
                 setUserUI();
@@ -186,7 +186,7 @@ public class MainOnlineScript : MonoBehaviour {
             FB.LogAppEvent("login");
             IDictionary<string, object> dict = result.ResultDictionary;
             id = dict["id"].ToString();
-            name = dict["first_name"].ToString();
+            userName = dict["first_name"].ToString();
             string mail = dict.ContainsKey("email") ? dict["email"].ToString() : "notAvailable";
             string gender = dict["gender"].ToString();
             IDictionary<string, object> age_range = (Dictionary<string, object>)dict["age_range"];
@@ -194,10 +194,10 @@ public class MainOnlineScript : MonoBehaviour {
             string maxAge = age_range.ContainsKey("max") ? "-" + age_range["max"].ToString() : "+";
             string ageRange = minAge + maxAge;
             PlayerPrefs.SetString("userId", id);
-            PlayerPrefs.SetString("userName", name);
+            PlayerPrefs.SetString("userName", userName);
             setUserUI();
 
-            string url = "https://game-server.example/FreeKickKings/funcs/addUser.php?id=" + WWW.EscapeURL(id) + "&name=" + WWW.EscapeURL(name) + "&email=" + WWW.EscapeURL(mail) + "&gender=" + WWW.EscapeURL(gender) + "&ageRange=" + WWW.EscapeURL(ageRange);
+            string url = "https://game-server.example/FreeKickKings/funcs/addUser.php?id=" + WWW.EscapeURL(id) + "&name=" + WWW.EscapeURL(userName) + "&email=" + WWW.EscapeURL(mail) + "&gender=" + WWW.EscapeURL(gender) + "&ageRange=" + WWW.EscapeURL(ageRange);
             WWW www = new WWW(url);
             StartCoroutine(WaitForLogin(www));
 
@@ -210,7 +210,7 @@ public class MainOnlineScript : MonoBehaviour {
 
     void setUserUI()
     {
-        myName.text = name;
+        myName.text = userName;
         if (myAvatar != null) {
             FileInfo fi = new FileInfo(Application.dataPath + "/../avatars/" + id);
             if (fi.Exists) {
